@@ -1,0 +1,25 @@
+namespace KzzOLCOMlib.My;
+
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
+[global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+internal sealed class MySettings : global::System.Configuration.ApplicationSettingsBase
+{
+    /// <summary>
+    /// Synchronized wraps the one shared instance so its property access is locked across threads.
+    /// Default always returns that instance.
+    /// </summary>
+    private static MySettings defaultInstance = (MySettings)global::System.Configuration.SettingsBase.Synchronized(new MySettings());
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public MySettings()
+    {
+    }
+
+    public static MySettings Default
+    {
+        get
+        {
+            return defaultInstance;
+        }
+    }
+}

@@ -1,0 +1,610 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Xml;
+
+internal partial class Module1
+{
+	[DllImport("SChannel.dll", EntryPoint = "SslEmptyCache")]
+	public unsafe static extern bool SslEmptyCache(sbyte* pszTargetName, int dwFlags);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int SelectCompatibilityApplication(SmartCard* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void WriteByteToBCD(byte* p0, byte p1, byte p2, byte* p3);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int SelectIASApplication(SmartCard* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* AllocateBuffer(uint p0);
+
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcscpy_s", SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int wcscpy_s(char* p0, uint p1, char* p2);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void FreeBuffer(void* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe uint getLPTSTRSize(char* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe uint getLPTSTRLength(char* p0);
+
+	internal unsafe static uint GetUnsupportedResult(SmartCard* e)
+	{
+		return 184549377u;
+	}
+
+	internal unsafe static uint WriteBcdFields(SmartCard* e)
+	{
+		// The target is the buffer pointed to at offset 488, skipping its first two bytes. Each
+		// call packs one field at an increasing destination offset: 0, 2, 5, 10, 26.
+		byte* num = (byte*)(*(int*)((nint)e + 488)) + 2;
+		WriteByteToBCD(num, 0, 2, (byte*)((nint)e + 296));
+		WriteByteToBCD(num, 2, 3, (byte*)((nint)e + 305));
+		WriteByteToBCD(num, 5, 5, (byte*)((nint)e + 314));
+		WriteByteToBCD(num, 10, 16, (byte*)((nint)e + 323));
+		WriteByteToBCD(num, 26, 2, (byte*)((nint)e + 332));
+		return 0u;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool SupportsFirstOption(SmartCard* e)
+	{
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool SupportsSecondOption(SmartCard* e)
+	{
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool SupportsThirdOption(SmartCard* e)
+	{
+		return false;
+	}
+
+	internal unsafe static byte GetFlagByte(SmartCard* e)
+	{
+		return *(byte*)((nint)e + 744);
+	}
+
+	internal unsafe static byte GetSecondFlagByte(SmartCard* e)
+	{
+		return *(byte*)((nint)e + 745);
+	}
+
+	internal unsafe static void SelectApplication(SmartCard* e)
+	{
+		// When the byte at offset 480 is zero, the IAS application is chosen. Otherwise the
+		// compatibility application is selected only if the byte at 501 is non-zero, and neither
+		// is selected when both bytes are set to zero.
+		if (*(byte*)((nint)e + 480) == 0)
+		{
+			SelectIASApplication(e);
+		}
+		else if (*(byte*)((nint)e + 501) != 0)
+		{
+			SelectCompatibilityApplication(e);
+		}
+	}
+
+	internal static System.Security.Cryptography.HashAlgorithm GetHashAlgorithmFromName(string hashAlgorithm)
+	{
+		if (hashAlgorithm == "SHA1")
+		{
+			return new System.Security.Cryptography.SHA1Managed();
+		}
+		if (hashAlgorithm == "SHA256")
+		{
+			return new System.Security.Cryptography.SHA256Managed();
+		}
+		if (hashAlgorithm == "SHA384")
+		{
+			return new System.Security.Cryptography.SHA384Managed();
+		}
+		if (hashAlgorithm == "SHA512")
+		{
+			return new System.Security.Cryptography.SHA512Managed();
+		}
+		throw new System.ArgumentException("Unsupported hash algorithm: " + hashAlgorithm);
+	}
+
+	internal static byte[] CanonicalizeData(string xmlToProcess, System.Security.Cryptography.Xml.Transform canonicalizationMethod, System.Text.Encoding encoding)
+	{
+		return CanonicalizeXML(xmlToProcess, canonicalizationMethod, encoding);
+	}
+
+	internal static byte[] CanonicalizeAndHashData(string xmlToProcess, System.Security.Cryptography.Xml.Transform canonicalizationMethod, string hashAlgorithmName, System.Text.Encoding encoding)
+	{
+		return HashDataManaged(CanonicalizeXML(xmlToProcess, canonicalizationMethod, encoding), hashAlgorithmName);
+	}
+
+	internal static byte[] HashDataManaged(byte[] inputToHash, string hashAlgorithmName)
+	{
+		System.IO.MemoryStream inputStream = new System.IO.MemoryStream(inputToHash);
+		System.Security.Cryptography.HashAlgorithm hashAlgorithmFromName = GetHashAlgorithmFromName(hashAlgorithmName);
+		System.Security.Cryptography.HashAlgorithm.Create();
+		return hashAlgorithmFromName.ComputeHash(inputStream);
+	}
+
+	internal unsafe static int FindCertificateInCollection(System.Security.Cryptography.X509Certificates.X509Certificate2Collection collectionToSearch, string certificateSearchName, int* numberOfMatches)
+	{
+		if (collectionToSearch == null)
+		{
+			return -1;
+		}
+		if (string.IsNullOrEmpty(certificateSearchName))
+		{
+			return -1;
+		}
+		// The search name is either "subject;issuer;serial" split into exactly three parts, or a
+		// bare subject simple name. Any other count of semicolons treats the whole string as the
+		// subject.
+		string[] array = certificateSearchName.Split(new string[1] { ";" }, StringSplitOptions.None);
+		string name = null;
+		string text = null;
+		string text2;
+		if (array.Length == 3)
+		{
+			text2 = array[0];
+			name = array[1];
+			text = array[2];
+		}
+		else
+		{
+			text2 = certificateSearchName;
+		}
+		int result = -1;
+		*numberOfMatches = 0;
+		// Counts every match through numberOfMatches and returns the index of the last one, or -1
+		// when nothing matches.
+		for (int i = 0; i < collectionToSearch.Count; i++)
+		{
+			System.Security.Cryptography.X509Certificates.X509Certificate2 x509Certificate = collectionToSearch[i];
+			if (x509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: false) == text2 && (name == null || !(x509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: true) != name)) && (text == null || !(x509Certificate.SerialNumber != text)))
+			{
+				(*numberOfMatches)++;
+				result = i;
+			}
+		}
+		return result;
+	}
+
+	internal unsafe static void byteToNETByte(byte* data, byte[]* dataOut, int len)
+	{
+		nint ptr = new System.IntPtr(data);
+		byte[] array = new byte[len];
+		*dataOut = array;
+		System.Runtime.InteropServices.Marshal.Copy(ptr, array, 0, len);
+	}
+
+	internal static string getCurrentDateAndTime()
+	{
+		// The result is wrapped in double quotes, ready for direct insertion as an attribute
+		// value. Each DateTime.Now read is separate, so the fields can straddle a boundary.
+		string text = "\"";
+		text += System.Convert.ToString(System.DateTime.Now.Year);
+		text += "-";
+		text += System.Convert.ToString(System.DateTime.Now.Month).PadLeft(2, '0');
+		text += "-";
+		text += System.Convert.ToString(System.DateTime.Now.Day).PadLeft(2, '0');
+		text += "T";
+		text += System.Convert.ToString(System.DateTime.Now.Hour).PadLeft(2, '0');
+		text += ":";
+		text += System.Convert.ToString(System.DateTime.Now.Minute).PadLeft(2, '0');
+		text += ":";
+		text += System.Convert.ToString(System.DateTime.Now.Second).PadLeft(2, '0');
+		return text + "\"";
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool isItemInList(string stringList, string item, [MarshalAs(UnmanagedType.U1)] bool containsToMatch)
+	{
+		// Matching ignores case and surrounding whitespace. Entries inside the list are not
+		// trimmed, so " a;b" matches "a" but "a; b" does not match "b".
+		item = item.ToLower().Trim();
+		stringList = stringList.ToLower().Trim();
+		if (stringList != "")
+		{
+			string[] array = stringList.Split(';');
+			for (int i = 0; i < array.Length; i++)
+			{
+				if (containsToMatch)
+				{
+					// In contains mode, the item matches if it contains any list entry. An empty
+					// entry, such as one from "a;;b", therefore matches every item.
+					if (item.Contains(array[i]))
+					{
+						return true;
+					}
+				}
+				else if (item.Equals(array[i]))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	internal static string addItemToList(string stringList, string item)
+	{
+		item = item.Trim();
+		if (isItemInList(stringList, item, containsToMatch: false))
+		{
+			return stringList;
+		}
+		// A separator is added only when the list is non-empty, so the first item never gets a
+		// leading semicolon.
+		stringList += ((!string.IsNullOrEmpty(stringList)) ? ";" : "");
+		return stringList + item;
+	}
+
+	internal static string removeItemFromList(string stringList, string item)
+	{
+		item = item.Trim();
+		if (!isItemInList(stringList, item, containsToMatch: false))
+		{
+			return stringList;
+		}
+		string[] array = stringList.Split(';');
+		string lowerItem = item.ToLower();
+		// Removes every case-insensitive occurrence and also drops empty entries.
+		return string.Join(";", System.Array.FindAll(array, entry => entry.Trim().Length > 0 && entry.Trim().ToLower() != lowerItem));
+	}
+
+	internal unsafe static void DestroyLoad(IHIS2_load* e)
+	{
+		ExitCleanupIHIS();
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsCorrectOSVersion()
+	{
+		// Accepts version 5.1 and later within the 5.x line, and any major version of 6 or above.
+		if (System.Environment.OSVersion.Version.Major == 5 && System.Environment.OSVersion.Version.Minor >= 1)
+		{
+			return true;
+		}
+		return System.Environment.OSVersion.Version.Major >= 6;
+	}
+
+	internal static uint checkGlobalIHISHandle(int handle)
+	{
+		return 0u;
+	}
+
+	internal unsafe static uint loadIHIS2Config(string path, XmlDocument* configDoc)
+	{
+		XmlDocument xmlDocument = new XmlDocument();
+		// A null resolver stops DTDs and external entities from being fetched while loading.
+		xmlDocument.XmlResolver = null;
+		try
+		{
+			xmlDocument.Load(path + "\\IHIS2config.xml");
+		}
+		catch (System.IO.IOException ex)
+		{
+			setErrorCode(ex.Message, "Exception", "loadIHIS2Config");
+			// IO failures and malformed XML return distinct codes. Other exception types propagate
+			// to the caller.
+			return 184549379u;
+		}
+		catch (XmlException ex2)
+		{
+			setErrorCode(ex2.Message, "Exception", "loadIHIS2Config");
+			return 184549401u;
+		}
+		*configDoc = xmlDocument;
+		return 0u;
+	}
+
+	internal unsafe static void SetGlobalData(char* xml, int* size)
+	{
+		// The previous buffer is released before each new assignment, so GlobalXmlData only ever
+		// owns one allocation. A null input leaves it null with size 0.
+		if (GlobalXmlData != null)
+		{
+			FreeBuffer(GlobalXmlData);
+		}
+		if (xml == null)
+		{
+			GlobalXmlData = null;
+			*size = 0;
+			return;
+		}
+		uint lPTSTRLength = getLPTSTRLength(xml);
+		// The buffer holds two bytes per character. Any length above 2^31−1 saturates to
+		// uint.MaxValue instead of wrapping.
+		uint num = ((lPTSTRLength <= 2147483647u) ? (lPTSTRLength * 2) : uint.MaxValue);
+		GlobalXmlData = (char*)AllocateBuffer(num);
+		wcscpy_s(GlobalXmlData, getLPTSTRLength(xml), xml);
+		*size = (int)getLPTSTRSize(GlobalXmlData);
+	}
+
+	internal unsafe static int Java_si_velvilio_ihis2_IHIS2Jni_jniSetData(JNIEnv_* _env, _jobject* _self, int _handle, _jstring* _xmlData)
+	{
+		return Java_si_velvilio_ihis2_IHIS2Jni_jniGetData(_env, _self, _handle, _xmlData);
+	}
+
+	internal static int PINManagerErrorMapping(int returnID)
+	{
+		// Every listed PIN-manager code collapses to one API code. All unlisted values pass
+		// through unchanged.
+		return returnID switch
+		{
+			184550144 => 184549457, 
+			184550145 => 184549457, 
+			184550146 => 184549457, 
+			184550147 => 184549457, 
+			184550148 => 184549457, 
+			184550149 => 184549457, 
+			184550151 => 184549457, 
+			184550152 => 184549457, 
+			_ => returnID, 
+		};
+	}
+
+	/// <summary>
+	/// Validates an answer-to-reset (ATR) buffer and returns its version byte, or 184549397 on any
+	/// rejected structure. The first byte must be 0x3F or 0x3B. Bytes are read at computed offsets
+	/// without checking them against dataLen, so the buffer must be long enough for the interface
+	/// bytes its own flags announce.
+	/// </summary>
+	internal unsafe static uint checkATRVerOS(byte* ATRdata, uint dataLen, byte* VersionByte)
+	{
+		uint result = 0u;
+		byte b = *ATRdata;
+		if (b != 63 && b != 59)
+		{
+			return 184549397u;
+		}
+		byte b1 = ATRdata[1];
+		byte b2 = (byte)(b1 & 0xF);
+		// The offset starts at 2, just past the initial byte and the format byte. Each of the 0x10
+		// and 0x20 flags adds one interface byte. The 0x40 flag is always rejected.
+		uint num = 2u;
+		if ((byte)(b1 & 0x10) != 0)
+		{
+			num++;
+		}
+		if ((byte)(b1 & 0x20) != 0)
+		{
+			num++;
+		}
+		if ((byte)(b1 & 0x40) != 0)
+		{
+			return 184549397u;
+		}
+		if ((byte)(b1 & 0x80) != 0)
+		{
+			// When 0x80 is set, the low nibble of the next indicator byte must be 1, or the ATR is
+			// refused.
+			if ((byte)(ATRdata[num] & 0xF) != 1)
+			{
+				return 184549397u;
+			}
+			// All bytes from index 1 up to dataLen must XOR to zero. The second loop repeats the
+			// same check, so it rejects exactly what the first one does.
+			byte b3 = 0;
+			for (uint num2 = 1u; num2 < dataLen; num2++)
+			{
+				b3 = (byte)((uint)ATRdata[num2] ^ (uint)b3);
+			}
+			if (b3 != 0)
+			{
+				return 184549397u;
+			}
+			byte b4 = 0;
+			for (uint num3 = 1u; num3 < dataLen; num3++)
+			{
+				b4 = (byte)((uint)ATRdata[num3] ^ (uint)b4);
+			}
+			if (b4 != 0)
+			{
+				return 184549397u;
+			}
+			// This counts the check byte, so it is added to the expected length below.
+			result = 1u;
+			byte b5 = ATRdata[num++];
+			if ((byte)(b5 & 0x10) != 0)
+			{
+				num++;
+			}
+			if ((byte)(b5 & 0x20) != 0)
+			{
+				num++;
+			}
+			if ((byte)(b5 & 0x40) != 0)
+			{
+				return 184549397u;
+			}
+			if ((byte)(b5 & 0x80) != 0)
+			{
+				if ((byte)(ATRdata[num] & 0xF) != 1)
+				{
+					return 184549397u;
+				}
+				byte b6 = ATRdata[num++];
+				if ((byte)(b6 & 0x10) == 0)
+				{
+					return 184549397u;
+				}
+				// The byte after the indicator must fall between 32 and 254 inclusive. The
+				// indicator must have 0x10 set so that this byte is present.
+				byte b7 = ATRdata[num];
+				if (b7 < 32 || b7 > 254)
+				{
+					return 184549397u;
+				}
+				num++;
+				if ((byte)(b6 & 0x20) != 0)
+				{
+					num++;
+				}
+				if ((byte)(b6 & 0x40) != 0)
+				{
+					// When this optional byte is present, its lowest bit must be clear.
+					if ((byte)(ATRdata[num] & 1) != 0)
+					{
+						return 184549397u;
+					}
+					num++;
+				}
+				if ((byte)(b6 & 0x80) != 0)
+				{
+					// Walks any further indicator chain. The offset is advanced once per announced
+					// interface byte, and the walk stops at the first indicator without 0x80. Only
+					// the 0x10, 0x20 and 0x40 flags count here. For example, an indicator 0x30
+					// adds two bytes and then ends the chain.
+					uint num4 = num++;
+					while (true)
+					{
+						byte b8 = ATRdata[num4];
+						if ((byte)(b8 & 0x10) != 0)
+						{
+							num++;
+						}
+						if ((byte)(b8 & 0x20) != 0)
+						{
+							num++;
+						}
+						if ((byte)(b8 & 0x40) != 0)
+						{
+							num++;
+						}
+						if ((byte)(b8 & 0x80) == 0)
+						{
+							break;
+						}
+						num4 = num++;
+					}
+				}
+			}
+		}
+		// The total must equal the actual length: historical bytes (the low nibble of byte 1),
+		// plus the header and interface bytes, plus 1 if a check byte is present. For example,
+		// with 0x3B, a format byte 0x15 and no check byte, 5 + 3 + 0 must equal 8.
+		if (b2 + num + result != dataLen)
+		{
+			return 184549397u;
+		}
+		*VersionByte = ATRdata[num + 4];
+		return 0u;
+	}
+
+	internal static System.Xml.XmlTextReader getXmlFromString(string xml)
+	{
+		System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(new System.IO.StringReader(xml));
+		reader.XmlResolver = null;
+		return reader;
+	}
+
+	internal static string removeXmlTemplateIdentifier(string xml, string identifier)
+	{
+		if (identifier.Length <= 0)
+		{
+			return xml;
+		}
+		int num = xml.IndexOf(identifier);
+		if (num < 0)
+		{
+			return xml;
+		}
+		// Removes the whole line that holds the first occurrence of the identifier. The Replace
+		// call removes every identical copy of that line, not only the first.
+		int num2 = xml.Substring(0, num).LastIndexOf("\n");
+		int num3;
+		if (num2 >= 0)
+		{
+			num3 = num2;
+		}
+		else
+		{
+			num3 = num;
+		}
+		num2 = num3;
+		int startIndex = num2 + 1;
+		num = xml.Substring(startIndex, xml.Length - num2 - 1).IndexOf("\n");
+		// When no newline follows, the identifier length is used as the span instead.
+		if (num <= 0)
+		{
+			num = identifier.Length;
+		}
+		return xml.Replace(xml.Substring(startIndex, num + 1), "");
+	}
+
+	internal unsafe static string TransformAPIintoISIScheme(char* xmlData, System.Xml.XmlDocument returnXMLdoc)
+	{
+		System.Xml.XmlElement xmlElement = null;
+		string xmlStr = toString(xmlData);
+		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+		xmlDocument.XmlResolver = null;
+		xmlDocument.PreserveWhitespace = true;
+		xmlDocument.LoadXml(xmlStr);
+		// Names are matched with name(), so prefixed elements are found whatever their namespace.
+		// The "//" paths search the entire document, not only the context element.
+		System.Xml.XmlElement xmlElement5 = (System.Xml.XmlElement)returnXMLdoc.SelectSingleNode("//*[name()='VhodniPodatki']");
+		System.Xml.XmlElement xmlElement6 = (System.Xml.XmlElement)xmlDocument.SelectSingleNode("//*[name()='VhodniPodatki']");
+		System.Xml.XmlElement xmlElement7 = ((xmlElement6 != null) ? ((System.Xml.XmlElement)xmlElement6.SelectSingleNode("//*[name()='VsebinskiPodatki']")) : null);
+		System.Xml.XmlElement xmlElement8 = null;
+		if (xmlElement5 != null)
+		{
+			if (xmlElement7 != null)
+			{
+				// Input content is imported before any system or technical sections are removed
+				// from the template.
+				xmlElement5.AppendChild(returnXMLdoc.ImportNode(xmlElement7, true));
+			}
+			xmlElement8 = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='SistemskiPodatki']");
+		}
+		if (xmlElement5 != null)
+		{
+			xmlElement = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='TehnicniPodatki']");
+		}
+		else
+		{
+			xmlElement = null;
+		}
+		if (xmlElement8 != null)
+		{
+			xmlElement5.RemoveChild(xmlElement8);
+		}
+		if (xmlElement != null)
+		{
+			xmlElement5.RemoveChild(xmlElement);
+		}
+		// Runs a second search for the system section, for a copy that stays after the first
+		// removal.
+		if (xmlElement5 != null)
+		{
+			xmlElement8 = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='SistemskiPodatki']");
+		}
+		else
+		{
+			xmlElement8 = null;
+		}
+		if (xmlElement8 != null)
+		{
+			xmlElement5.RemoveChild(xmlElement8);
+		}
+		// Renaming is a plain text replace, so every occurrence of the name in the output is
+		// affected, including text content.
+		return returnXMLdoc.InnerXml.Replace("TehnicniPodatki", "VsebinskiPodatki");
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+
+public partial class MyCertificateValidation: ICertificatePolicy 
+{
+    private static String GetProblemMessage(CertificateProblem Problem)
+	{
+		String msg = "";
+
+		// Enum.GetName returns null for a value with no named member, such as a combined or
+		// out-of-range code, so that case gets a fixed text.
+		String sPolicyError = Enum.GetName(typeof(CertificateProblem), Problem);
+		if (sPolicyError != null)
+			msg += sPolicyError;
+		else
+			msg = "Unknown Certificate Problem";
+
+		return msg;
+	}
+
+	public MyCertificateValidation()
+    {
+
+    }
+
+    static public bool DefaultValidate = false;
+}
