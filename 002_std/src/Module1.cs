@@ -9,18 +9,22 @@ internal partial class Module1
 	[DllImport("SChannel.dll", EntryPoint = "SslEmptyCache")]
 	public unsafe static extern bool SslEmptyCache(sbyte* pszTargetName, int dwFlags);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int SelectCompatibilityApplication(SmartCard* p0);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void WriteByteToBCD(byte* p0, byte p1, byte p2, byte* p3);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int SelectIASApplication(SmartCard* p0);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* AllocateBuffer(uint p0);
@@ -30,17 +34,131 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int wcscpy_s(char* p0, uint p1, char* p2);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void FreeBuffer(void* p0);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe uint getLPTSTRSize(char* p0);
 
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe uint getLPTSTRLength(char* p0);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void bny(HCIConfig* p0, HCIConfig* p1);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void awo(SignatureAlgorithm* p0, SignatureAlgorithm* p1);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void awp(SignatureAlgorithm* p0);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void azb(std.ManagedValueBlock* p0, std.ManagedValueBlock* p1);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void baz(std.ManagedValueBlock* p0);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void __ExceptionPtrDestroy(void* p0);
+
+	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void byr(void* p0);
+
+	[DllImport("IHIS2.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+	internal static extern unsafe int GetData(int handle, char* xmlData, int* size);
+
+	/// <summary>
+	/// The reply buffer that SetGlobalData owns.
+	/// </summary>
+	internal unsafe static char* GlobalXmlData;
+
+	/// <summary>
+	/// The module's native block, destroyed through DestroyLoad at domain unload or process exit.
+	/// </summary>
+	internal static IHIS2_load load;
+
+	static Module1()
+	{
+		b.ModuleUninitializer._ModuleUninitializer.AddHandler(delegate
+		{
+			unsafe
+			{
+				fixed (IHIS2_load* e = &load)
+				{
+					DestroyLoad(e);
+				}
+			}
+		});
+	}
+
+	internal static void setErrorCode(string code, string function, string inFunction)
+	{
+		AppSettings.currentErrorCode = code;
+		AppSettings.currentErrorFunction = function;
+		AppSettings.currentErrorInFunction = inFunction;
+	}
+
+	internal unsafe static string toString(char* xml)
+	{
+		return new string(xml);
+	}
+
+	internal static byte[] CanonicalizeXML(string xmlToProcess, System.Security.Cryptography.Xml.Transform canonicalizationMethod, System.Text.Encoding encoding)
+	{
+		XmlDocument xmlDocument = new XmlDocument();
+		xmlDocument.XmlResolver = null;
+		xmlDocument.PreserveWhitespace = true;
+		xmlDocument.LoadXml(xmlToProcess);
+		canonicalizationMethod.LoadInput(xmlDocument);
+		// The transform writes the canonical form as UTF-8.
+		System.IO.Stream output = (System.IO.Stream)canonicalizationMethod.GetOutput(typeof(System.IO.Stream));
+		return encoding.GetBytes(new System.IO.StreamReader(output, System.Text.Encoding.UTF8).ReadToEnd());
+	}
+
+	internal unsafe static void ExitCleanupIHIS()
+	{
+		int size;
+		SetGlobalData(null, &size);
+	}
+
+	/// <summary>
+	/// Passes the request held by the Java string, with the handle and a size of 0, to the native
+	/// GetData. The characters come from the JNI table's GetStringChars (165) and go back through
+	/// ReleaseStringChars (166).
+	/// </summary>
+	internal unsafe static int Java_si_velvilio_ihis2_IHIS2Jni_jniGetData(JNIEnv_* _env, _jobject* _self, int _handle, _jstring* _xmlData)
+	{
+		char* chars = ((delegate* unmanaged[Cdecl]<JNIEnv_*, _jstring*, byte*, char*>)_env->functions[165])(_env, _xmlData, null);
+		int size = 0;
+		int result = GetData(_handle, chars, &size);
+		((delegate* unmanaged[Cdecl]<JNIEnv_*, _jstring*, char*, void>)_env->functions[166])(_env, _xmlData, chars);
+		return result;
+	}
 
 	internal unsafe static uint GetUnsupportedResult(SmartCard* e)
 	{
@@ -51,7 +169,7 @@ internal partial class Module1
 	{
 		// The target is the buffer pointed to at offset 488, skipping its first two bytes. Each
 		// call packs one field at an increasing destination offset: 0, 2, 5, 10, 26.
-		byte* num = (byte*)(*(int*)((nint)e + 488)) + 2;
+		byte* num = (byte*)(*(nint*)((nint)e + 488)) + 2;
 		WriteByteToBCD(num, 0, 2, (byte*)((nint)e + 296));
 		WriteByteToBCD(num, 2, 3, (byte*)((nint)e + 305));
 		WriteByteToBCD(num, 5, 5, (byte*)((nint)e + 314));

@@ -22,6 +22,19 @@ public partial class MyCertificateValidation: ICertificatePolicy
 		return msg;
 	}
 
+	/// <summary>
+	/// A problem of 0 accepts the certificate. Any other is recorded as the current error and
+	/// answered with DefaultValidate.
+	/// </summary>
+	public bool CheckValidationResult(ServicePoint sp, X509Certificate cert, WebRequest request, int problem)
+	{
+		if (problem == 0)
+			return true;
+
+		Module1.setErrorCode(GetProblemMessage((CertificateProblem)problem), "CertificateProblem", "CheckValidationResult");
+		return DefaultValidate;
+	}
+
 	public MyCertificateValidation()
     {
 

@@ -1,0 +1,15 @@
+namespace KzzOLCOMlib.My;
+
+/// <summary>
+/// The object behind My.Computer, made by MyProject's provider.
+/// </summary>
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+internal class MyComputer : global::Microsoft.VisualBasic.Devices.Computer
+{
+    [global::System.Diagnostics.DebuggerHidden()]
+    [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+    public MyComputer() : base()
+    {
+    }
+}
