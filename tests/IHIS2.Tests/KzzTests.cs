@@ -12,7 +12,7 @@ namespace IHIS2.Tests
   /// </summary>
   public class KzzTests
   {
-    private static string LoginAndGetHandle(KZZ kzz)
+    internal static string LoginAndGetHandle(KZZ kzz)
     {
       string reply = kzz.Login(null, -1);
       Assert.Matches("^<Login><Handle>[0-9]+</Handle></Login>$", reply);

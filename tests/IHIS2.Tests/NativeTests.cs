@@ -63,8 +63,7 @@ namespace IHIS2.Tests
 		[Fact]
 		public void JniSetDataPassesTheRequestToGetData()
 		{
-			string login = new KZZ().Login(null, -1);
-			int handle = int.Parse(login.Substring(15, login.IndexOf("</Handle>") - 15));
+			int handle = int.Parse(KzzTests.LoginAndGetHandle(new KZZ()));
 			int released = 0;
 			GetStringChars getChars = (env, jstring, isCopy) => Marshal.StringToHGlobalUni("<Zahteva>ping</Zahteva>");
 			ReleaseStringChars releaseChars = (env, jstring, chars) => { released++; Marshal.FreeHGlobal(chars); };
