@@ -28,10 +28,10 @@ namespace KzzOLCOMlib
       // Each native call runs twice. The first runs with size 0 to learn the reply length in size,
       // and the second fills a StringBuilder of that capacity.
       size = 0;
-      this.m_handle = KZZOLlibrary.Login(null, -1, null, ref size);
+      this.m_handle = KZZOLlibrary.Login(server, port, null, ref size);
 
       sBuilder = new StringBuilder(size);
-      this.m_handle = KZZOLlibrary.Login(null, -1, sBuilder, ref size);
+      this.m_handle = KZZOLlibrary.Login(server, port, sBuilder, ref size);
 
 
       // LoadXml throws on a reply that is not well-formed XML. OuterXml returns the parsed text

@@ -210,7 +210,7 @@ internal partial class Module1
 	{
 		// When the byte at offset 480 is zero, the IAS application is chosen. Otherwise the
 		// compatibility application is selected only if the byte at 501 is non-zero, and neither
-		// is selected when both bytes are set to zero.
+		// is selected when 480 is set and 501 is zero.
 		if (*(byte*)((nint)e + 480) == 0)
 		{
 			SelectIASApplication(e);
@@ -314,19 +314,20 @@ internal partial class Module1
 	internal static string getCurrentDateAndTime()
 	{
 		// The result is wrapped in double quotes, ready for direct insertion as an attribute
-		// value. Each DateTime.Now read is separate, so the fields can straddle a boundary.
+		// value. DateTime.Now is read once, so all the fields come from the same moment.
+		System.DateTime now = System.DateTime.Now;
 		string text = "\"";
-		text += System.Convert.ToString(System.DateTime.Now.Year);
+		text += System.Convert.ToString(now.Year);
 		text += "-";
-		text += System.Convert.ToString(System.DateTime.Now.Month).PadLeft(2, '0');
+		text += System.Convert.ToString(now.Month).PadLeft(2, '0');
 		text += "-";
-		text += System.Convert.ToString(System.DateTime.Now.Day).PadLeft(2, '0');
+		text += System.Convert.ToString(now.Day).PadLeft(2, '0');
 		text += "T";
-		text += System.Convert.ToString(System.DateTime.Now.Hour).PadLeft(2, '0');
+		text += System.Convert.ToString(now.Hour).PadLeft(2, '0');
 		text += ":";
-		text += System.Convert.ToString(System.DateTime.Now.Minute).PadLeft(2, '0');
+		text += System.Convert.ToString(now.Minute).PadLeft(2, '0');
 		text += ":";
-		text += System.Convert.ToString(System.DateTime.Now.Second).PadLeft(2, '0');
+		text += System.Convert.ToString(now.Second).PadLeft(2, '0');
 		return text + "\"";
 	}
 
@@ -654,15 +655,15 @@ internal partial class Module1
 		}
 		else
 		{
-			num3 = num;
+			num3 = -1;
 		}
 		num2 = num3;
 		int startIndex = num2 + 1;
 		num = xml.Substring(startIndex, xml.Length - num2 - 1).IndexOf("\n");
-		// When no newline follows, the identifier length is used as the span instead.
+		// When no newline follows, the line runs to the end of the text.
 		if (num <= 0)
 		{
-			num = identifier.Length;
+			num = xml.Length - startIndex - 1;
 		}
 		return xml.Replace(xml.Substring(startIndex, num + 1), "");
 	}

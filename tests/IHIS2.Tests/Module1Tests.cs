@@ -136,6 +136,8 @@ namespace IHIS2.Tests
 		public void RequestIsTurnedIntoTheSchemesForm()
 		{
 			Assert.Equal("<a>\n<b/>\n</a>", Module1.removeXmlTemplateIdentifier("<a>\n<!--T1-->\n<b/>\n</a>", "<!--T1-->"));
+			Assert.Equal("<a/>", Module1.removeXmlTemplateIdentifier("<!--T1-->\n<a/>", "<!--T1-->"));
+			Assert.Equal("<a/>\n", Module1.removeXmlTemplateIdentifier("<a/>\n<!--T1-->", "<!--T1-->"));
 			XmlDocument template = new XmlDocument();
 			template.Load(Module1.getXmlFromString("<S><VhodniPodatki><SistemskiPodatki/><TehnicniPodatki/></VhodniPodatki></S>"));
 			fixed (char* request = "<Z><VhodniPodatki><VsebinskiPodatki><X>1</X></VsebinskiPodatki></VhodniPodatki></Z>")

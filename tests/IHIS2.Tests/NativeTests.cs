@@ -117,6 +117,17 @@ namespace IHIS2.Tests
 		}
 
 		[Fact]
+		public void MarshalContextFreesItsStringsOnceWhenDisposedTwice()
+		{
+			char* text;
+			msclr.interop.marshal_context context = new msclr.interop.marshal_context();
+			context._clean_up_list.AddLast(new msclr.interop.UnicodeStringMarshaler(&text, "text"));
+			Assert.Equal("text", new string(text));
+			context.Dispose();
+			context.Dispose();
+		}
+
+		[Fact]
 		public void TheRegisteredCleanupReleasesTheReplyBuffer()
 		{
 			int size;

@@ -19,8 +19,8 @@ namespace msclr
 			internal readonly LinkedList<object> _clean_up_list = new LinkedList<object>();
 
 			/// <summary>
-			/// Disposes entries in list order. Entries that are not IDisposable are skipped, and
-			/// the list itself is not emptied.
+			/// Disposes entries in list order, then empties the list, so a second Dispose frees
+			/// nothing twice. Entries that are not IDisposable are skipped.
 			/// </summary>
 			void _Cleanup()
 			{
@@ -33,6 +33,7 @@ namespace msclr
 					if (_Object != null)
 						_Object.Dispose();
 				}
+				_clean_up_list.Clear();
 			}
 		/// <summary>
 		/// Cleanup runs only when called with true. The false path does nothing.
