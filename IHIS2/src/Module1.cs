@@ -104,7 +104,7 @@ internal partial class Module1
 
 	static Module1()
 	{
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(delegate
+		CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(delegate
 		{
 			unsafe
 			{

@@ -136,7 +136,7 @@ namespace IHIS2.Tests
 				Module1.SetGlobalData(reply, &size);
 			}
 			Assert.True(Module1.GlobalXmlData != null);
-			foreach (EventHandler handler in global::b.ModuleUninitializer._ModuleUninitializer)
+			foreach (EventHandler handler in global::CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer)
 				handler(null, EventArgs.Empty);
 			Assert.True(Module1.GlobalXmlData == null);
 		}
