@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices;
-using std;
-using msclr;
 using System.Runtime.CompilerServices;
 
 /// <summary>
@@ -12,8 +10,8 @@ using System.Runtime.CompilerServices;
 internal struct HCIConfig
 {
     [SpecialName]
-    public unsafe static void CopyFrom(HCIConfig* A_0, HCIConfig* A_1)
+    public unsafe static void CopyFrom(HCIConfig* destination, HCIConfig* source)
     {
-        Module1.bny(A_0, A_1);
+        Module1.CopyHCIConfig(destination, source);
     }
 }

@@ -12,82 +12,82 @@ internal partial class Module1
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int SelectCompatibilityApplication(SmartCard* p0);
+	internal static extern unsafe int SelectCompatibilityApplication(SmartCard* card);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void WriteByteToBCD(byte* p0, byte p1, byte p2, byte* p3);
+	internal static extern unsafe void WriteByteToBCD(byte* destination, byte offset, byte count, byte* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int SelectIASApplication(SmartCard* p0);
+	internal static extern unsafe int SelectIASApplication(SmartCard* card);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void* AllocateBuffer(uint p0);
+	internal static extern unsafe void* AllocateBuffer(uint size);
 
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcscpy_s", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int wcscpy_s(char* p0, uint p1, char* p2);
+	internal static extern unsafe int wcscpy_s(char* destination, uint destinationSize, char* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void FreeBuffer(void* p0);
+	internal static extern unsafe void FreeBuffer(void* buffer);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe uint getLPTSTRSize(char* p0);
+	internal static extern unsafe uint getLPTSTRSize(char* text);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe uint getLPTSTRLength(char* p0);
+	internal static extern unsafe uint getLPTSTRLength(char* text);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void bny(HCIConfig* p0, HCIConfig* p1);
+	internal static extern unsafe void CopyHCIConfig(HCIConfig* destination, HCIConfig* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void awo(SignatureAlgorithm* p0, SignatureAlgorithm* p1);
+	internal static extern unsafe void CopySignatureAlgorithm(SignatureAlgorithm* destination, SignatureAlgorithm* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void awp(SignatureAlgorithm* p0);
+	internal static extern unsafe void DestroySignatureAlgorithm(SignatureAlgorithm* block);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void azb(std.ManagedValueBlock* p0, std.ManagedValueBlock* p1);
+	internal static extern unsafe void CopyManagedValueBlock(std.ManagedValueBlock* destination, std.ManagedValueBlock* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void baz(std.ManagedValueBlock* p0);
+	internal static extern unsafe void DestroyManagedValueBlock(std.ManagedValueBlock* block);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
+	internal static extern unsafe void __ExceptionPtrCopy(void* destination, void* source);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void __ExceptionPtrDestroy(void* p0);
+	internal static extern unsafe void __ExceptionPtrDestroy(void* block);
 
 	[DllImport("IHIS2.dll", CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void byr(void* p0);
+	internal static extern unsafe void DeleteNativeBuffer(void* buffer);
 
 	[DllImport("IHIS2.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
 	internal static extern unsafe int GetData(int handle, char* xmlData, int* size);

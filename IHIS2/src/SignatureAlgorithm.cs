@@ -1,7 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using std;
-using msclr;
 
 
 /// <summary>
@@ -14,13 +12,13 @@ using msclr;
 internal struct SignatureAlgorithm
 {
 	[SpecialName]
-	public unsafe static void CopyFrom(SignatureAlgorithm* A_0, SignatureAlgorithm* A_1)
+	public unsafe static void CopyFrom(SignatureAlgorithm* destination, SignatureAlgorithm* source)
 	{
-		Module1.awo(A_0, A_1);
+		Module1.CopySignatureAlgorithm(destination, source);
 	}
 	[SpecialName]
-	public unsafe static void Destroy(SignatureAlgorithm* A_0)
+	public unsafe static void Destroy(SignatureAlgorithm* block)
 	{
-		Module1.awp(A_0);
+		Module1.DestroySignatureAlgorithm(block);
 	}
 }

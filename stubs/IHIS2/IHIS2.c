@@ -291,11 +291,11 @@ int wcscpy_s(wchar16 *dest, unsigned int destsz, const wchar16 *src)
 
 /* Copies and destroys of the opaque blocks: a copy takes the block's bytes from the second
  * argument to the first, a destroy clears the block. */
-void bny(void *to, const void *from) { memcpy(to, from, 28); }
-void awo(void *to, const void *from) { memcpy(to, from, 156); }
-void awp(void *block) { memset(block, 0, 156); }
-void azb(void *to, const void *from) { memcpy(to, from, 12); }
-void baz(void *block) { memset(block, 0, 12); }
+void CopyHCIConfig(void *to, const void *from) { memcpy(to, from, 28); }
+void CopySignatureAlgorithm(void *to, const void *from) { memcpy(to, from, 156); }
+void DestroySignatureAlgorithm(void *block) { memset(block, 0, 156); }
+void CopyManagedValueBlock(void *to, const void *from) { memcpy(to, from, 12); }
+void DestroyManagedValueBlock(void *block) { memset(block, 0, 12); }
 void __ExceptionPtrCopy(void *to, const void *from) { memcpy(to, from, 8); }
 void __ExceptionPtrDestroy(void *block) { memset(block, 0, 8); }
-void byr(void *buffer) { free(buffer); }
+void DeleteNativeBuffer(void *buffer) { free(buffer); }

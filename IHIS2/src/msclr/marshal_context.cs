@@ -38,9 +38,9 @@ namespace msclr
 		/// <summary>
 		/// Cleanup runs only when called with true. The false path does nothing.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				this._Cleanup();
 			}
@@ -62,12 +62,12 @@ namespace msclr
 
 			unsafe void _RealDispose()
 			{
-				Module1.byr((void*)this._ptr);
+				Module1.DeleteNativeBuffer(this._ptr);
 			}
 
 			unsafe void _LowAllocationDispose()
 			{
-				Module1.byr((void*)this._ptr);
+				Module1.DeleteNativeBuffer(this._ptr);
 			}
 
 			[HandleProcessCorruptedStateExceptions]
@@ -75,7 +75,7 @@ namespace msclr
 			{
 				if (disposing)
 				{
-					Module1.byr((void*)this._ptr);
+					Module1.DeleteNativeBuffer(this._ptr);
 				}
 				else
 				{

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using msclr;
 
 namespace std
 {
@@ -13,15 +12,15 @@ namespace std
 	internal struct ManagedValueBlock
 	{
 		[SpecialName]
-		public unsafe static void CopyFrom(ManagedValueBlock* A_0, ManagedValueBlock* A_1)
+		public unsafe static void CopyFrom(ManagedValueBlock* destination, ManagedValueBlock* source)
 		{
-			Module1.azb(A_0, A_1);
+			Module1.CopyManagedValueBlock(destination, source);
 		}
 
 		[SpecialName]
-		public unsafe static void Destroy(ManagedValueBlock* A_0)
+		public unsafe static void Destroy(ManagedValueBlock* block)
 		{
-			Module1.baz(A_0);
+			Module1.DestroyManagedValueBlock(block);
 		}
 	}
 }

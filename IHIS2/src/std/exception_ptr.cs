@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
-using msclr;
 
 namespace std
 {
@@ -13,14 +12,14 @@ namespace std
 	internal struct exception_ptr
 	{
 		[SpecialName]
-		public unsafe static void CopyFrom(exception_ptr* A_0, exception_ptr* A_1)
+		public unsafe static void CopyFrom(exception_ptr* destination, exception_ptr* source)
 		{
-			Module1.__ExceptionPtrCopy((void*)A_0, (void*)A_1);
+			Module1.__ExceptionPtrCopy(destination, source);
 		}
 		[SpecialName]
-		public unsafe static void Destroy(exception_ptr* A_0)
+		public unsafe static void Destroy(exception_ptr* block)
 		{
-			Module1.__ExceptionPtrDestroy((void*)A_0);
+			Module1.__ExceptionPtrDestroy(block);
 		}
 	}
 }
