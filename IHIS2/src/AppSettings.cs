@@ -70,7 +70,7 @@ internal class AppSettings
     /// <summary>
     /// uint.MaxValue, which does not fit in an int.
     /// </summary>
-    public static uint WaitCardStatusChangeTimeout = 0xFFFFFFFF;
+    public static uint WaitCardStatusChangeTimeout = uint.MaxValue;
 
     /// <summary>
     /// Read once, when the type is first initialized.

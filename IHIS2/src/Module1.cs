@@ -108,9 +108,9 @@ internal partial class Module1
 		{
 			unsafe
 			{
-				fixed (IHIS2_load* e = &load)
+				fixed (IHIS2_load* block = &load)
 				{
-					DestroyLoad(e);
+					DestroyLoad(block);
 				}
 			}
 		});
@@ -256,7 +256,6 @@ internal partial class Module1
 	{
 		System.IO.MemoryStream inputStream = new System.IO.MemoryStream(inputToHash);
 		System.Security.Cryptography.HashAlgorithm hashAlgorithmFromName = GetHashAlgorithmFromName(hashAlgorithmName);
-		System.Security.Cryptography.HashAlgorithm.Create();
 		return hashAlgorithmFromName.ComputeHash(inputStream);
 	}
 
@@ -273,19 +272,19 @@ internal partial class Module1
 		// The search name is either "subject;issuer;serial" split into exactly three parts, or a
 		// bare subject simple name. Any other count of semicolons treats the whole string as the
 		// subject.
-		string[] array = certificateSearchName.Split(new string[1] { ";" }, StringSplitOptions.None);
-		string name = null;
-		string text = null;
-		string text2;
-		if (array.Length == 3)
+		string[] parts = certificateSearchName.Split(new string[1] { ";" }, StringSplitOptions.None);
+		string issuer = null;
+		string serialNumber = null;
+		string subject;
+		if (parts.Length == 3)
 		{
-			text2 = array[0];
-			name = array[1];
-			text = array[2];
+			subject = parts[0];
+			issuer = parts[1];
+			serialNumber = parts[2];
 		}
 		else
 		{
-			text2 = certificateSearchName;
+			subject = certificateSearchName;
 		}
 		int result = -1;
 		*numberOfMatches = 0;
@@ -293,8 +292,8 @@ internal partial class Module1
 		// when nothing matches.
 		for (int i = 0; i < collectionToSearch.Count; i++)
 		{
-			System.Security.Cryptography.X509Certificates.X509Certificate2 x509Certificate = collectionToSearch[i];
-			if (x509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: false) == text2 && (name == null || !(x509Certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: true) != name)) && (text == null || !(x509Certificate.SerialNumber != text)))
+			System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = collectionToSearch[i];
+			if (certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: false) == subject && (issuer == null || certificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, forIssuer: true) == issuer) && (serialNumber == null || certificate.SerialNumber == serialNumber))
 			{
 				(*numberOfMatches)++;
 				result = i;
@@ -487,131 +486,131 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint checkATRVerOS(byte* ATRdata, uint dataLen, byte* VersionByte)
 	{
-		uint result = 0u;
-		byte b = *ATRdata;
-		if (b != 63 && b != 59)
+		uint checkByteCount = 0u;
+		byte initialByte = *ATRdata;
+		if (initialByte != 0x3F && initialByte != 0x3B)
 		{
 			return 184549397u;
 		}
-		byte b1 = ATRdata[1];
-		byte b2 = (byte)(b1 & 0xF);
+		byte formatByte = ATRdata[1];
+		byte historicalByteCount = (byte)(formatByte & 0xF);
 		// The offset starts at 2, just past the initial byte and the format byte. Each of the 0x10
 		// and 0x20 flags adds one interface byte. The 0x40 flag is always rejected.
-		uint num = 2u;
-		if ((byte)(b1 & 0x10) != 0)
+		uint offset = 2u;
+		if ((formatByte & 0x10) != 0)
 		{
-			num++;
+			offset++;
 		}
-		if ((byte)(b1 & 0x20) != 0)
+		if ((formatByte & 0x20) != 0)
 		{
-			num++;
+			offset++;
 		}
-		if ((byte)(b1 & 0x40) != 0)
+		if ((formatByte & 0x40) != 0)
 		{
 			return 184549397u;
 		}
-		if ((byte)(b1 & 0x80) != 0)
+		if ((formatByte & 0x80) != 0)
 		{
 			// When 0x80 is set, the low nibble of the next indicator byte must be 1, or the ATR is
 			// refused.
-			if ((byte)(ATRdata[num] & 0xF) != 1)
+			if ((ATRdata[offset] & 0xF) != 1)
 			{
 				return 184549397u;
 			}
 			// All bytes from index 1 up to dataLen must XOR to zero. The second loop repeats the
 			// same check, so it rejects exactly what the first one does.
-			byte b3 = 0;
-			for (uint num2 = 1u; num2 < dataLen; num2++)
+			byte checksum = 0;
+			for (uint i = 1u; i < dataLen; i++)
 			{
-				b3 = (byte)((uint)ATRdata[num2] ^ (uint)b3);
+				checksum = (byte)(ATRdata[i] ^ checksum);
 			}
-			if (b3 != 0)
+			if (checksum != 0)
 			{
 				return 184549397u;
 			}
-			byte b4 = 0;
-			for (uint num3 = 1u; num3 < dataLen; num3++)
+			byte secondChecksum = 0;
+			for (uint i = 1u; i < dataLen; i++)
 			{
-				b4 = (byte)((uint)ATRdata[num3] ^ (uint)b4);
+				secondChecksum = (byte)(ATRdata[i] ^ secondChecksum);
 			}
-			if (b4 != 0)
+			if (secondChecksum != 0)
 			{
 				return 184549397u;
 			}
 			// This counts the check byte, so it is added to the expected length below.
-			result = 1u;
-			byte b5 = ATRdata[num++];
-			if ((byte)(b5 & 0x10) != 0)
+			checkByteCount = 1u;
+			byte firstIndicator = ATRdata[offset++];
+			if ((firstIndicator & 0x10) != 0)
 			{
-				num++;
+				offset++;
 			}
-			if ((byte)(b5 & 0x20) != 0)
+			if ((firstIndicator & 0x20) != 0)
 			{
-				num++;
+				offset++;
 			}
-			if ((byte)(b5 & 0x40) != 0)
+			if ((firstIndicator & 0x40) != 0)
 			{
 				return 184549397u;
 			}
-			if ((byte)(b5 & 0x80) != 0)
+			if ((firstIndicator & 0x80) != 0)
 			{
-				if ((byte)(ATRdata[num] & 0xF) != 1)
+				if ((ATRdata[offset] & 0xF) != 1)
 				{
 					return 184549397u;
 				}
-				byte b6 = ATRdata[num++];
-				if ((byte)(b6 & 0x10) == 0)
+				byte secondIndicator = ATRdata[offset++];
+				if ((secondIndicator & 0x10) == 0)
 				{
 					return 184549397u;
 				}
 				// The byte after the indicator must fall between 32 and 254 inclusive. The
 				// indicator must have 0x10 set so that this byte is present.
-				byte b7 = ATRdata[num];
-				if (b7 < 32 || b7 > 254)
+				byte interfaceByte = ATRdata[offset];
+				if (interfaceByte < 32 || interfaceByte > 254)
 				{
 					return 184549397u;
 				}
-				num++;
-				if ((byte)(b6 & 0x20) != 0)
+				offset++;
+				if ((secondIndicator & 0x20) != 0)
 				{
-					num++;
+					offset++;
 				}
-				if ((byte)(b6 & 0x40) != 0)
+				if ((secondIndicator & 0x40) != 0)
 				{
 					// When this optional byte is present, its lowest bit must be clear.
-					if ((byte)(ATRdata[num] & 1) != 0)
+					if ((ATRdata[offset] & 1) != 0)
 					{
 						return 184549397u;
 					}
-					num++;
+					offset++;
 				}
-				if ((byte)(b6 & 0x80) != 0)
+				if ((secondIndicator & 0x80) != 0)
 				{
 					// Walks any further indicator chain. The offset is advanced once per announced
 					// interface byte, and the walk stops at the first indicator without 0x80. Only
 					// the 0x10, 0x20 and 0x40 flags count here. For example, an indicator 0x30
 					// adds two bytes and then ends the chain.
-					uint num4 = num++;
+					uint indicatorOffset = offset++;
 					while (true)
 					{
-						byte b8 = ATRdata[num4];
-						if ((byte)(b8 & 0x10) != 0)
+						byte indicator = ATRdata[indicatorOffset];
+						if ((indicator & 0x10) != 0)
 						{
-							num++;
+							offset++;
 						}
-						if ((byte)(b8 & 0x20) != 0)
+						if ((indicator & 0x20) != 0)
 						{
-							num++;
+							offset++;
 						}
-						if ((byte)(b8 & 0x40) != 0)
+						if ((indicator & 0x40) != 0)
 						{
-							num++;
+							offset++;
 						}
-						if ((byte)(b8 & 0x80) == 0)
+						if ((indicator & 0x80) == 0)
 						{
 							break;
 						}
-						num4 = num++;
+						indicatorOffset = offset++;
 					}
 				}
 			}
@@ -619,11 +618,11 @@ internal partial class Module1
 		// The total must equal the actual length: historical bytes (the low nibble of byte 1),
 		// plus the header and interface bytes, plus 1 if a check byte is present. For example,
 		// with 0x3B, a format byte 0x15 and no check byte, 5 + 3 + 0 must equal 8.
-		if (b2 + num + result != dataLen)
+		if (historicalByteCount + offset + checkByteCount != dataLen)
 		{
 			return 184549397u;
 		}
-		*VersionByte = ATRdata[num + 4];
+		*VersionByte = ATRdata[offset + 4];
 		return 0u;
 	}
 
@@ -648,16 +647,6 @@ internal partial class Module1
 		// Removes the whole line that holds the first occurrence of the identifier. The Replace
 		// call removes every identical copy of that line, not only the first.
 		int num2 = xml.Substring(0, num).LastIndexOf("\n");
-		int num3;
-		if (num2 >= 0)
-		{
-			num3 = num2;
-		}
-		else
-		{
-			num3 = -1;
-		}
-		num2 = num3;
 		int startIndex = num2 + 1;
 		num = xml.Substring(startIndex, xml.Length - num2 - 1).IndexOf("\n");
 		// When no newline follows, the line runs to the end of the text.
@@ -670,7 +659,7 @@ internal partial class Module1
 
 	internal unsafe static string TransformAPIintoISIScheme(char* xmlData, System.Xml.XmlDocument returnXMLdoc)
 	{
-		System.Xml.XmlElement xmlElement = null;
+		System.Xml.XmlElement technicalData = null;
 		string xmlStr = toString(xmlData);
 		System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
 		xmlDocument.XmlResolver = null;
@@ -678,49 +667,49 @@ internal partial class Module1
 		xmlDocument.LoadXml(xmlStr);
 		// Names are matched with name(), so prefixed elements are found whatever their namespace.
 		// The "//" paths search the entire document, not only the context element.
-		System.Xml.XmlElement xmlElement5 = (System.Xml.XmlElement)returnXMLdoc.SelectSingleNode("//*[name()='VhodniPodatki']");
-		System.Xml.XmlElement xmlElement6 = (System.Xml.XmlElement)xmlDocument.SelectSingleNode("//*[name()='VhodniPodatki']");
-		System.Xml.XmlElement xmlElement7 = ((xmlElement6 != null) ? ((System.Xml.XmlElement)xmlElement6.SelectSingleNode("//*[name()='VsebinskiPodatki']")) : null);
-		System.Xml.XmlElement xmlElement8 = null;
-		if (xmlElement5 != null)
+		System.Xml.XmlElement templateInput = (System.Xml.XmlElement)returnXMLdoc.SelectSingleNode("//*[name()='VhodniPodatki']");
+		System.Xml.XmlElement requestInput = (System.Xml.XmlElement)xmlDocument.SelectSingleNode("//*[name()='VhodniPodatki']");
+		System.Xml.XmlElement requestContent = ((requestInput != null) ? ((System.Xml.XmlElement)requestInput.SelectSingleNode("//*[name()='VsebinskiPodatki']")) : null);
+		System.Xml.XmlElement systemData = null;
+		if (templateInput != null)
 		{
-			if (xmlElement7 != null)
+			if (requestContent != null)
 			{
 				// Input content is imported before any system or technical sections are removed
 				// from the template.
-				xmlElement5.AppendChild(returnXMLdoc.ImportNode(xmlElement7, true));
+				templateInput.AppendChild(returnXMLdoc.ImportNode(requestContent, true));
 			}
-			xmlElement8 = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='SistemskiPodatki']");
+			systemData = (System.Xml.XmlElement)templateInput.SelectSingleNode("//*[name()='SistemskiPodatki']");
 		}
-		if (xmlElement5 != null)
+		if (templateInput != null)
 		{
-			xmlElement = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='TehnicniPodatki']");
+			technicalData = (System.Xml.XmlElement)templateInput.SelectSingleNode("//*[name()='TehnicniPodatki']");
 		}
 		else
 		{
-			xmlElement = null;
+			technicalData = null;
 		}
-		if (xmlElement8 != null)
+		if (systemData != null)
 		{
-			xmlElement5.RemoveChild(xmlElement8);
+			templateInput.RemoveChild(systemData);
 		}
-		if (xmlElement != null)
+		if (technicalData != null)
 		{
-			xmlElement5.RemoveChild(xmlElement);
+			templateInput.RemoveChild(technicalData);
 		}
 		// Runs a second search for the system section, for a copy that stays after the first
 		// removal.
-		if (xmlElement5 != null)
+		if (templateInput != null)
 		{
-			xmlElement8 = (System.Xml.XmlElement)xmlElement5.SelectSingleNode("//*[name()='SistemskiPodatki']");
+			systemData = (System.Xml.XmlElement)templateInput.SelectSingleNode("//*[name()='SistemskiPodatki']");
 		}
 		else
 		{
-			xmlElement8 = null;
+			systemData = null;
 		}
-		if (xmlElement8 != null)
+		if (systemData != null)
 		{
-			xmlElement5.RemoveChild(xmlElement8);
+			templateInput.RemoveChild(systemData);
 		}
 		// Renaming is a plain text replace, so every occurrence of the name in the output is
 		// affected, including text content.
