@@ -117,12 +117,11 @@ namespace KzzOLCOMlib
 
     public string VerifySystem(int verificationType)
     {
-      int ret;
       int size = 0;
       StringBuilder buf = null;
       KZZOLlibrary.VerifySystem(verificationType, buf, ref size);
       buf = new StringBuilder(size);
-      ret = KZZOLlibrary.VerifySystem(verificationType, buf, ref size);
+      KZZOLlibrary.VerifySystem(verificationType, buf, ref size);
 
       XmlDocument xd = new XmlDocument();
       try
@@ -135,7 +134,6 @@ namespace KzzOLCOMlib
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
         try
         {
           xd.LoadXml(buf.ToString());

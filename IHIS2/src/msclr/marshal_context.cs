@@ -26,9 +26,7 @@ namespace msclr
 			{
 				foreach (object _Ptr in _clean_up_list)
 				{
-					IDisposable _Object = null;
-
-					_Object =_Ptr as IDisposable;
+					IDisposable _Object = _Ptr as IDisposable;
 
 					if (_Object != null)
 						_Object.Dispose();
@@ -101,11 +99,8 @@ namespace msclr
 			/// </summary>
 			public unsafe UnicodeStringMarshaler(char** _to_object, string _from_object)
 			{
-				IntPtr _local_ip;
-				_local_ip = Marshal.StringToHGlobalUni(_from_object);
-				
-				_ip = _local_ip;
-				*_to_object = (char*)(void*)_ip;
+				_ip = Marshal.StringToHGlobalUni(_from_object);
+				*_to_object = (char*)_ip;
 			}
 			
 			void _RealDispose()
